@@ -1,0 +1,9 @@
+namespace VolatilityTrend2Lite.Enums
+{
+    public enum ChartMode
+    {
+        None,
+        Percentage,
+        Changed,
+    }
+}

@@ -1,0 +1,10 @@
+namespace VolatilityTrend2Lite.Enums
+{
+    public enum LineType
+    {
+        Solid,
+        Dash,
+        Dot,
+        DashDot,
+    }
+}

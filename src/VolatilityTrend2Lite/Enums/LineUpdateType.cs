@@ -1,0 +1,8 @@
+namespace VolatilityTrend2Lite.Enums
+{
+    public enum LineUpdateType
+    {
+        OnTick,
+        OnBarClose,
+    };
+}

@@ -1,0 +1,10 @@
+using System.Collections.ObjectModel;
+using VolatilityTrend2Lite.ViewModels;
+
+namespace VolatilityTrend2Lite.Models
+{
+    class ChartSetting
+    {
+        public ObservableCollection<CustomTradingTimeSettingViewModel> TradingTime { get; set; }
+    }
+}
