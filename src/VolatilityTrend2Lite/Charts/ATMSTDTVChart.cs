@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using VolatilityTrend2Lite.Enums;
 using VolatilityTrend2Lite.Models;
+using VolatilityTrend2Lite.Utilities;
 using VolatilityTrend2Lite.ViewModels;
 
 namespace VolatilityTrend2Lite.Charts

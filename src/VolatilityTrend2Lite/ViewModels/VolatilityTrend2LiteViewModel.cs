@@ -24,7 +24,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using TCoreAPI;
-using Puzzle.Predefine.Enum.Quote;
 using VolatilityTrend2Lite.Models;
 using VolatilityTrend2Lite.Enums;
 using VolatilityTrend2Lite.Charts;
@@ -32,9 +31,6 @@ using VolatilityTrend2Lite.Providers;
 using VolatilityTrend2Lite.Utilities;
 using VolatilityTrend2Lite.Views;
 using System.Windows.Threading;
-using Puzzle.Services.Logger;
-using Puzzle.Services.Logger.Message;
-using VolatilityTrend2Lite.Enums.Quote;
 using System.Windows.Controls;
 
 namespace VolatilityTrend2Lite.ViewModels

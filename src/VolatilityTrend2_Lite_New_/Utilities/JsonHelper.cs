@@ -12,7 +12,7 @@ namespace VolatilityTrend2Lite.Utilities
         /// <param name="strKey"></param>
         /// <param name="strDefault"></param>
         /// <returns></returns>
-        public static string GetSafeJsonStringData(JObject objData, string strKey, string strDefault = "")
+        public static string GetSafeJsonStringData(this JObject objData, string strKey, string strDefault = "")
         {
             if (objData != null && objData[strKey] != null)
                 return (string)objData[strKey];
@@ -71,7 +71,7 @@ namespace VolatilityTrend2Lite.Utilities
         /// </summary>
         /// <param name="strJson"></param>
         /// <returns></returns>
-        public static JObject TryParseJObject(string strJson)
+        public static JObject TryParseJObject(this string strJson)
         {
             try
             {

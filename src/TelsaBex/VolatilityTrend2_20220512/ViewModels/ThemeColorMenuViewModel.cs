@@ -1,10 +1,7 @@
 using System;
-using Prism.Events;
 using Prism.Mvvm;
 using SciChart.Charting.Model.DataSeries;
-using SciChart.Charting.Visuals.Annotations;
 using System.Windows;
-using SciChart.Charting.Visuals.RenderableSeries;
 using System.Windows.Input;
 using VolatilityTrend2Lite.ViewModels;
 using VolatilityTrend2Lite.Utilities;
