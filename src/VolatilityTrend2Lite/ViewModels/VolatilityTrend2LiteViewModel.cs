@@ -955,7 +955,7 @@ namespace VolatilityTrend2Lite.ViewModels
                         //自選時間再交易區段內
                         if (((m_arrTradingTimeInfo[j].OpenTime <= arrTempAllTradingTimeInfo[i].OpenTime) && (arrTempAllTradingTimeInfo[i].CloseTime <= m_arrTradingTimeInfo[j].CloseTime)))
                         {
-                            if (objTradingTimeInfo.OpenTime != objTradingTimeInfo.CloseTime)
+                            if (arrTempAllTradingTimeInfo[i].OpenTime != arrTempAllTradingTimeInfo[i].CloseTime)
                                 arrTempAllOverlapTradingTimeInfo.Add(arrTempAllTradingTimeInfo[i]);
                         }
                         else if (m_arrTradingTimeInfo[j].CloseTime < arrTempAllTradingTimeInfo[i].OpenTime || arrTempAllTradingTimeInfo[i].CloseTime < m_arrTradingTimeInfo[j].OpenTime)
@@ -977,7 +977,7 @@ namespace VolatilityTrend2Lite.ViewModels
                         }
                         else if (((arrTempAllTradingTimeInfo[i].OpenTime <= m_arrTradingTimeInfo[j].OpenTime) && (m_arrTradingTimeInfo[j].CloseTime <= arrTempAllTradingTimeInfo[i].CloseTime)))
                         {
-                            if (objTradingTimeInfo.OpenTime != objTradingTimeInfo.CloseTime)
+                            if (m_arrTradingTimeInfo[j].OpenTime != m_arrTradingTimeInfo[j].CloseTime)
                                 arrTempAllOverlapTradingTimeInfo.Add(m_arrTradingTimeInfo[j]);
                         }
                     }
