@@ -134,10 +134,10 @@ namespace SciChart.Charting.Model.DataSeries
         /// </summary>
         public IDisposable SuspendUpdates()
         {
-            return new MemoryDisposable();
+            return new EmptyDisposable();
         }
 
-        private class MemoryDisposable : IDisposable
+        private class EmptyDisposable : IDisposable
         {
             public void Dispose()
             {
