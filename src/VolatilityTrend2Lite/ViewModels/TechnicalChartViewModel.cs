@@ -310,7 +310,7 @@ namespace VolatilityTrend2Lite.ViewModels
                 try
                 {
                     if (m_mapReplenishInfo.ContainsKey(strName))
-                        ReplenishTime(strName, m_mapReplenishInfo[strName].TradeingTime, daTime, dValue);
+                        ReplenishTime(strName, m_mapReplenishInfo[strName].TradeingTime, daTime, m_mapReplenishInfo[strName].Value);
                     else
                         m_mapReplenishInfo[strName] = new LineData();
 
