@@ -1,5 +1,5 @@
 // 替代品（stand-in）：SciChart 繪圖元件（NuGet 無法取得）的最小替代。不繪圖；資料物件真的保存資料，
-// 因為本專案會讀回；畫面元素只保存繫結的值，滾輪與游標修飾器做專案讀得到的實際工作。
+// 因為本專案會讀回；畫面元素只保存繫結的值，滾輪、拖曳與游標修飾器做專案讀得到的實際工作。
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -59,6 +59,7 @@ namespace SciChart.Charting.Model.DataSeries
     {
         string SeriesName { get; set; }
         int Count { get; }
+        object SyncRoot { get; }
     }
 
     public interface IDataSeries<TX, TY> : IDataSeries
@@ -68,7 +69,7 @@ namespace SciChart.Charting.Model.DataSeries
     }
 
     /// <summary>
-    /// X/Y 資料序列，依 X 排序保存
+    /// X/Y 資料序列，依 X 排序保存；異動在 SyncRoot 鎖內進行，讀取端可用同一把鎖
     /// </summary>
     public class XyDataSeries<TX, TY> : IDataSeries<TX, TY>
     {
@@ -76,32 +77,45 @@ namespace SciChart.Charting.Model.DataSeries
         private readonly List<TY> m_arrYValues = new List<TY>();
 
         public string SeriesName { get; set; }
+        public object SyncRoot { get; } = new object();
         public int Count => m_arrXValues.Count;
         public IList<TX> XValues => m_arrXValues;
         public IList<TY> YValues => m_arrYValues;
 
         public void Append(TX objX, TY objY)
         {
-            m_arrXValues.Add(objX);
-            m_arrYValues.Add(objY);
+            lock (SyncRoot)
+            {
+                m_arrXValues.Add(objX);
+                m_arrYValues.Add(objY);
+            }
         }
 
         public void Insert(int iIndex, TX objX, TY objY)
         {
-            m_arrXValues.Insert(iIndex, objX);
-            m_arrYValues.Insert(iIndex, objY);
+            lock (SyncRoot)
+            {
+                m_arrXValues.Insert(iIndex, objX);
+                m_arrYValues.Insert(iIndex, objY);
+            }
         }
 
         public void InsertRange(int iIndex, IEnumerable<TX> arrX, IEnumerable<TY> arrY)
         {
-            m_arrXValues.InsertRange(iIndex, arrX);
-            m_arrYValues.InsertRange(iIndex, arrY);
+            lock (SyncRoot)
+            {
+                m_arrXValues.InsertRange(iIndex, arrX);
+                m_arrYValues.InsertRange(iIndex, arrY);
+            }
         }
 
         public void RemoveRange(int iIndex, int iCount)
         {
-            m_arrXValues.RemoveRange(iIndex, iCount);
-            m_arrYValues.RemoveRange(iIndex, iCount);
+            lock (SyncRoot)
+            {
+                m_arrXValues.RemoveRange(iIndex, iCount);
+                m_arrYValues.RemoveRange(iIndex, iCount);
+            }
         }
 
         /// <summary>
@@ -109,23 +123,32 @@ namespace SciChart.Charting.Model.DataSeries
         /// </summary>
         public void Update(TX objX, TY objY)
         {
-            int iIndex = m_arrXValues.BinarySearch(objX);
-            if (iIndex < 0)
-                iIndex = m_arrXValues.IndexOf(objX);
-            if (iIndex >= 0)
-                m_arrYValues[iIndex] = objY;
+            lock (SyncRoot)
+            {
+                int iIndex = m_arrXValues.BinarySearch(objX);
+                if (iIndex < 0)
+                    iIndex = m_arrXValues.IndexOf(objX);
+                if (iIndex >= 0)
+                    m_arrYValues[iIndex] = objY;
+            }
         }
 
         public void Clear()
         {
-            m_arrXValues.Clear();
-            m_arrYValues.Clear();
+            lock (SyncRoot)
+            {
+                m_arrXValues.Clear();
+                m_arrYValues.Clear();
+            }
         }
 
         public IDataSeries<TX, TY> Clone()
         {
             XyDataSeries<TX, TY> objClone = new XyDataSeries<TX, TY>() { SeriesName = SeriesName };
-            objClone.InsertRange(0, m_arrXValues, m_arrYValues);
+            lock (SyncRoot)
+            {
+                objClone.InsertRange(0, m_arrXValues, m_arrYValues);
+            }
             return objClone;
         }
 
@@ -269,6 +292,14 @@ namespace SciChart.Charting.ChartModifiers
         public virtual void OnModifierMouseMove(Point objPoint)
         {
         }
+
+        public virtual void OnModifierMouseDown(Point objPoint)
+        {
+        }
+
+        public virtual void OnModifierMouseUp(Point objPoint)
+        {
+        }
     }
 
     /// <summary>
@@ -302,7 +333,40 @@ namespace SciChart.Charting.ChartModifiers
     }
 
     /// <summary>
-    /// 游標：把滑鼠下方索引的各序列 Y 值寫入 SeriesData
+    /// 拖曳：按住左鍵拖曳時平移 X 軸顯示範圍（只動 X 軸）
+    /// </summary>
+    public class ZoomPanModifier : ChartModifierBase
+    {
+        private Point m_objLastPoint;
+
+        public override void OnModifierMouseDown(Point objPoint)
+        {
+            if (ParentSurface == null)
+                return;
+            ParentSurface.CaptureMouse();
+            m_objLastPoint = objPoint;
+        }
+
+        public override void OnModifierMouseMove(Point objPoint)
+        {
+            if (ParentSurface == null || !ParentSurface.IsMouseCaptured || !(ParentSurface.XAxis?.VisibleRange is IndexRange objRange) || ParentSurface.ActualWidth <= 0)
+                return;
+
+            int iShift = (int)Math.Round(-(objPoint.X - m_objLastPoint.X) * (objRange.Max - objRange.Min) / ParentSurface.ActualWidth);
+            if (iShift == 0)
+                return;
+            ParentSurface.XAxis.VisibleRange = new IndexRange(objRange.Min + iShift, objRange.Max + iShift);
+            m_objLastPoint = objPoint;
+        }
+
+        public override void OnModifierMouseUp(Point objPoint)
+        {
+            ParentSurface?.ReleaseMouseCapture();
+        }
+    }
+
+    /// <summary>
+    /// 游標：把滑鼠下方索引的各序列 Y 值寫入 SeriesData（與序列的異動共用 SyncRoot 鎖）
     /// </summary>
     public class RolloverModifier : ChartModifierBase
     {
@@ -337,8 +401,13 @@ namespace SciChart.Charting.ChartModifiers
             SeriesData.SeriesInfo.Clear();
             foreach (LineRenderableSeriesViewModel objSeries in ParentSurface.RenderableSeries ?? new object[0])
             {
-                if (objSeries.DataSeries is IDataSeries<DateTime, double> objData && iIndex >= 0 && iIndex < objData.Count)
-                    SeriesData.SeriesInfo.Add(new SeriesInfo() { SeriesName = objData.SeriesName, Value = objData.YValues[iIndex] });
+                if (!(objSeries.DataSeries is IDataSeries<DateTime, double> objData))
+                    continue;
+                lock (objData.SyncRoot)
+                {
+                    if (iIndex >= 0 && iIndex < objData.Count)
+                        SeriesData.SeriesInfo.Add(new SeriesInfo() { SeriesName = objData.SeriesName, Value = objData.YValues[iIndex] });
+                }
             }
         }
     }
@@ -403,6 +472,16 @@ namespace SciChart.Charting.Visuals
             {
                 foreach (ChartModifierBase objModifier in GetModifiers())
                     objModifier.OnModifierMouseMove(e.GetPosition(this));
+            };
+            PreviewMouseLeftButtonDown += (s, e) =>
+            {
+                foreach (ChartModifierBase objModifier in GetModifiers())
+                    objModifier.OnModifierMouseDown(e.GetPosition(this));
+            };
+            PreviewMouseLeftButtonUp += (s, e) =>
+            {
+                foreach (ChartModifierBase objModifier in GetModifiers())
+                    objModifier.OnModifierMouseUp(e.GetPosition(this));
             };
             MouseWheel += (s, e) =>
             {
