@@ -19,8 +19,8 @@ using VolatilityTrend2Lite.Views;
 namespace VolatilityTrend2Lite.Example
 {
     /// <summary>
-    /// 扮演主程式：提供服務、開啟看板、選擇月份、回應重新整理，關閉時釋放
-    /// 用法：VolatilityTrend2Lite.Example.exe [圖表種類，預設 IV]
+    /// 扮演主程式：提供服務、開啟看板、選擇月份、回應重新整理，關閉時保存設定並釋放
+    /// 用法：VolatilityTrend2Lite.Example.exe [圖表種類，預設 IV；不帶參數時若有保存的設定則沿用]
     /// </summary>
     static class Program
     {
@@ -34,6 +34,7 @@ namespace VolatilityTrend2Lite.Example
         static void Main(string[] arrArgs)
         {
             string strDir = AppDomain.CurrentDomain.BaseDirectory;
+            string strSettingPath = Path.Combine(strDir, "Setting.json");
             Application objApp = new Application();
             Container objContainer = new Container();
             objContainer.RegisterInstance<IQuoteService>(new QuoteService(Path.Combine(strDir, "MarketData.csv")));
@@ -60,8 +61,17 @@ namespace VolatilityTrend2Lite.Example
 
             m_objView = new VolatilityTrend2LiteView();
             Window objWindow = new Window() { Title = "VolatilityTrend2Lite", Content = m_objView, Width = 1000, Height = 600 };
-            objWindow.Closed += (s, e) => m_objViewModel.Dispose();
-            Open(new JObject() { ["Chart"] = arrArgs.Length > 0 ? arrArgs[0] : "IV" });
+            objWindow.Closed += (s, e) =>
+            {
+                JObject objSetting = m_objViewModel.GetSetting();
+                if (objSetting != null)
+                    File.WriteAllText(strSettingPath, objSetting.ToString());
+                m_objViewModel.Dispose();
+            };
+            if (arrArgs.Length == 0 && File.Exists(strSettingPath))
+                Open(JObject.Parse(File.ReadAllText(strSettingPath)));
+            else
+                Open(new JObject() { ["Chart"] = arrArgs.Length > 0 ? arrArgs[0] : "IV" });
             objApp.Run(objWindow);
         }
 
