@@ -556,6 +556,7 @@ namespace VolatilityTrend2Lite.ViewModels
         private int m_iUniKey = 0;
         private bool m_bIsMouseDown = false;
         private bool m_bIsMouseScrolling = false;
+        private bool m_bIsCloseThread = false;
         private List<string> m_arrMonthBak = null;
 
         /// <summary>
@@ -676,6 +677,7 @@ namespace VolatilityTrend2Lite.ViewModels
         {
             try
             {
+                m_bIsCloseThread = true;
                 m_objQuoteService.On1SecGreeksData -= OnHistoryGreeksBySec;
                 m_objQuoteService.OnMinGreeksData -= OnHistoryGreeksByMin;
                 m_objQuoteService.On1SecData -= OnHistoryQuoteBySec;
@@ -1590,11 +1592,12 @@ namespace VolatilityTrend2Lite.ViewModels
 
         private void ProcessQuote()
         {
-            try
+            while (true)
             {
-                while (true)
+                try
                 {
-                    SpinWait.SpinUntil(() => m_quQuoteData.Count != 0);
+                    SpinWait.SpinUntil(() => m_quQuoteData.Count != 0 || m_bIsCloseThread);
+                    if (m_bIsCloseThread) return;
                     QuoteData objData;
                     lock (m_quQuoteData)
                     {
@@ -1641,20 +1644,21 @@ namespace VolatilityTrend2Lite.ViewModels
                     }
 
                 }
-            }
-            catch (Exception e)
-            {
-                WriteLog($"{e}", true, nameof(ProcessQuote));
+                catch (Exception e)
+                {
+                    WriteLog($"{e}", true, nameof(ProcessQuote));
+                }
             }
         }
 
         private void ProcessSpreadQuote()
         {
-            try
+            while (true)
             {
-                while (true)
+                try
                 {
-                    SpinWait.SpinUntil(() => m_quSpreadQuoteData.Count != 0);
+                    SpinWait.SpinUntil(() => m_quSpreadQuoteData.Count != 0 || m_bIsCloseThread);
+                    if (m_bIsCloseThread) return;
                     QuoteData objData;
                     lock (m_quSpreadQuoteData)
                     {
@@ -1705,10 +1709,10 @@ namespace VolatilityTrend2Lite.ViewModels
                         AutoMoveVisibleRange(intMaxSeriesCountAfterPadding, intMaxSeriesCount);
                     }
                 }
-            }
-            catch (Exception e)
-            {
-                WriteLog($"{e}", true, nameof(ProcessSpreadQuote));
+                catch (Exception e)
+                {
+                    WriteLog($"{e}", true, nameof(ProcessSpreadQuote));
+                }
             }
         }
 
@@ -1927,11 +1931,12 @@ namespace VolatilityTrend2Lite.ViewModels
         /// </summary>
         private void ProcessGreeksData()
         {
-            try
+            while (true)
             {
-                while (true)
+                try
                 {
-                    SpinWait.SpinUntil(() => m_quGreeksData.Count != 0);
+                    SpinWait.SpinUntil(() => m_quGreeksData.Count != 0 || m_bIsCloseThread);
+                    if (m_bIsCloseThread) return;
                     GreeksData objData;
                     lock (m_quGreeksData)
                     {
@@ -1983,10 +1988,10 @@ namespace VolatilityTrend2Lite.ViewModels
                         AutoMoveVisibleRange(intMaxSeriesCountAfterPadding, intMaxSeriesCount);
                     }
                 }
-            }
-            catch (Exception e)
-            {
-                WriteLog($"{e}", true, nameof(ProcessGreeksData));
+                catch (Exception e)
+                {
+                    WriteLog($"{e}", true, nameof(ProcessGreeksData));
+                }
             }
         }
 
