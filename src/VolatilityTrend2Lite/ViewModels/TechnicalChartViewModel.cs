@@ -362,6 +362,7 @@ namespace VolatilityTrend2Lite.ViewModels
             {
                 while(true)
                 {
+                    lock (m_mapDataSeries)
                     lock (m_mapDelayDrawData)
                     {
                         foreach (var item in m_mapDelayDrawData)
