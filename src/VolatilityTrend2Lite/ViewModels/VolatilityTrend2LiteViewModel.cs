@@ -2168,7 +2168,9 @@ namespace VolatilityTrend2Lite.ViewModels
                         }
                         catch (Exception e)
                         {
+                            IsExporting = false;
                             WriteLog($"{e}", true);
+                            MessageBox.Show(e.Message, m_objLanguageSupport.GetString("VolatilityTrend2Lite.AppName"));
                         }
                     });
                 }
