@@ -1121,7 +1121,7 @@ namespace VolatilityTrend2Lite.ViewModels
                     switch (m_enumMode)
                     {
                         case ChartMode.Percentage:
-                            if (m_mapDatumValue[strName] == 0 || m_mapDatumValue[strName] == 1)
+                            if (m_mapDatumValue[strName] == 0)
                                 break;
                             if (m_mapDatumValue[strName] > 0)
                                 dTempValue = (dValue / m_mapDatumValue[strName] - 1) * 100;
@@ -1535,6 +1535,7 @@ namespace VolatilityTrend2Lite.ViewModels
                 {
                     foreach (var item in LineStatusItem)
                     {
+                        if (!objInfo.ContainsKey(item.Name)) continue;
                         Color objColor = (Color)ColorConverter.ConvertFromString(objInfo.GetSafeJsonStringData(item.Name, ""));
                         item.SetLineStyle(objColor, item.LineThickness, item.LineType);
                     }

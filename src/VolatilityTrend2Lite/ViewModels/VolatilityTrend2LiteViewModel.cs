@@ -923,7 +923,8 @@ namespace VolatilityTrend2Lite.ViewModels
                         for (int i = 0; i < arrTempAllTradingTimeInfo.Count; i++)
                         {
                             if ((dtmOpenTime >= arrTempAllTradingTimeInfo[i].OpenTime && arrTempAllTradingTimeInfo[i].CloseTime >= dtmOpenTime) ||    //在兩個區間內
-                                 (dtmCloseTime >= arrTempAllTradingTimeInfo[i].OpenTime && arrTempAllTradingTimeInfo[i].CloseTime >= dtmCloseTime))    //在兩個區間內
+                                 (dtmCloseTime >= arrTempAllTradingTimeInfo[i].OpenTime && arrTempAllTradingTimeInfo[i].CloseTime >= dtmCloseTime) ||    //在兩個區間內
+                                 (dtmOpenTime <= arrTempAllTradingTimeInfo[i].OpenTime && arrTempAllTradingTimeInfo[i].CloseTime <= dtmCloseTime))    //包含整個區間
                             {
                                 //找出重疊的時間區段
                                 arrOverlapTradingTimeInfo.Add(arrTempAllTradingTimeInfo[i]);

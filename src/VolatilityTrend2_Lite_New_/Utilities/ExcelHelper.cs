@@ -27,9 +27,8 @@ namespace VolatilityTrend2Lite.Utilities
 
                     for (int i = 0; i < iCellIndex; i++)
                         objSheet.AutoSizeColumn(i);
-
-                    objWorkbook.Write(fs);
                 }
+                objWorkbook.Write(fs);
             }
         }
 

@@ -234,9 +234,9 @@ namespace VolatilityTrend2Lite.Utilities
         /// <returns></returns>
         public static Color CalculateForegroundColor(Color daBackground)
         {
-            double dR = Math.Pow(daBackground.R / 255, 2.2);
-            double dG = Math.Pow(daBackground.G / 255, 2.2);
-            double dB = Math.Pow(daBackground.B / 255, 2.2);
+            double dR = Math.Pow(daBackground.R / 255.0, 2.2);
+            double dG = Math.Pow(daBackground.G / 255.0, 2.2);
+            double dB = Math.Pow(daBackground.B / 255.0, 2.2);
             double dContrast = 0.2126 * dR + 0.7151 * dG + 0.0721 * dB;
 
             if (dContrast >= 1.00)
