@@ -1750,7 +1750,7 @@ namespace VolatilityTrend2Lite.ViewModels
                 double doubPSkew;
                 double doubVolatility;
                 List<LineData> arrVData = new List<LineData>();
-                List<LineData> arrCPSkewData = new List<LineData>();
+                List<LineData> arrCSkewData = new List<LineData>();
                 List<LineData> arrPSkewData = new List<LineData>();
                 WriteLog($"Symbol:{strSymbol}, StartTime:{iStartTime}, EndTime:{iEndTime}, ItemCount:{iItemCount}, PiecewiseKey:{strTCorePiecewiseKey}");
                 if (!TechnicalChart.CheckAcceptHistory(strSymbol, iEndTime, strTCorePiecewiseKey, IntervalType.Second))
@@ -1786,7 +1786,7 @@ namespace VolatilityTrend2Lite.ViewModels
                         {
                             arrVData.Add(new LineData() { TradeingTime = dtmTradeTime, Value = doubVolatility });
                             arrPSkewData.Add(new LineData() { TradeingTime = dtmTradeTime, Value = doubPSkew });
-                            arrCPSkewData.Add(new LineData() { TradeingTime = dtmTradeTime, Value = doubCSkew });
+                            arrCSkewData.Add(new LineData() { TradeingTime = dtmTradeTime, Value = doubCSkew });
                         }
                     }
                     else
@@ -1800,7 +1800,7 @@ namespace VolatilityTrend2Lite.ViewModels
                             objChart.AddHistoryData(strSymbol, IntervalType.Second, arrVData, iItemCount == 0);
                             break;
                         case CPSkewChart objChart:
-                            objChart.AddHistoryData(strSymbol, IntervalType.Second, arrCPSkewData, arrPSkewData, iItemCount == 0);
+                            objChart.AddHistoryData(strSymbol, IntervalType.Second, arrCSkewData, arrPSkewData, iItemCount == 0);
                             break;
                     }
                 }
@@ -1830,7 +1830,7 @@ namespace VolatilityTrend2Lite.ViewModels
                 double doubPSkew;
                 double doubVolatility;
                 List<LineData> arrVData = new List<LineData>();
-                List<LineData> arrCPSkewData = new List<LineData>();
+                List<LineData> arrCSkewData = new List<LineData>();
                 List<LineData> arrPSkewData = new List<LineData>();
                 WriteLog($"Symbol:{strSymbol}, StartTime:{iStartTime}, EndTime:{iEndTime}, ItemCount:{iItemCount}, PiecewiseKey:{strTCorePiecewiseKey}");
                 if (!TechnicalChart.CheckAcceptHistory(strSymbol, iEndTime, strTCorePiecewiseKey, IntervalType.Minute))
@@ -1845,28 +1845,28 @@ namespace VolatilityTrend2Lite.ViewModels
                 doubPSkew = doubCSkew = doubVolatility = double.NaN;
                 for (int i = 0; i < iItemCount; i++)
                 {
-                    var objSecData = m_objQuoteService.GetMinGreeksData(strSymbol, iStartTime, iEndTime, i, strTCorePiecewiseKey);
-                    if (objSecData != null)
+                    var objMinData = m_objQuoteService.GetMinGreeksData(strSymbol, iStartTime, iEndTime, i, strTCorePiecewiseKey);
+                    if (objMinData != null)
                     {
-                        if (!GlobalFunction.GetLocalTime(objSecData.Date, objSecData.Time, out DateTime dtmTradeTime))
+                        if (!GlobalFunction.GetLocalTime(objMinData.Date, objMinData.Time, out DateTime dtmTradeTime))
                         {
-                            WriteLog($"time error!! Symbol:{strSymbol}, TradingDay:{objSecData.Date}, TradingHours:{objSecData.Time}");
+                            WriteLog($"time error!! Symbol:{strSymbol}, TradingDay:{objMinData.Date}, TradingHours:{objMinData.Time}");
                             continue;
                         }
                         if (VolatilityTrend2LiteModule.m_bIsDebugMode)
-                            WriteLog($"Symbol:{strSymbol}, Date:{objSecData.Date}, Time:{objSecData.Time}, IV:{objSecData.IV}, CallD:{objSecData.CallD}, PutD:{objSecData.PutD}, CSkewString:{objSecData.CSkewString}, PSkewString:{objSecData.PSkewString}, IVString:{objSecData.IVString}");
-                        if (objSecData.CSkewString != "-")
-                            doubCSkew = double.Parse(objSecData.CSkewString);
-                        if (objSecData.PSkewString != "-")
-                            doubPSkew = double.Parse(objSecData.PSkewString);
-                        if (objSecData.IVString != "-")
-                            doubVolatility = double.Parse(objSecData.IVString);
+                            WriteLog($"Symbol:{strSymbol}, Date:{objMinData.Date}, Time:{objMinData.Time}, IV:{objMinData.IV}, CallD:{objMinData.CallD}, PutD:{objMinData.PutD}, CSkewString:{objMinData.CSkewString}, PSkewString:{objMinData.PSkewString}, IVString:{objMinData.IVString}");
+                        if (objMinData.CSkewString != "-")
+                            doubCSkew = double.Parse(objMinData.CSkewString);
+                        if (objMinData.PSkewString != "-")
+                            doubPSkew = double.Parse(objMinData.PSkewString);
+                        if (objMinData.IVString != "-")
+                            doubVolatility = double.Parse(objMinData.IVString);
 
                         if (GlobalFunction.CanDraw(m_arrTradingTimeInfo, dtmTradeTime))
                         {
                             arrVData.Add(new LineData() { TradeingTime = dtmTradeTime, Value = doubVolatility });
                             arrPSkewData.Add(new LineData() { TradeingTime = dtmTradeTime, Value = doubPSkew });
-                            arrCPSkewData.Add(new LineData() { TradeingTime = dtmTradeTime, Value = doubCSkew });
+                            arrCSkewData.Add(new LineData() { TradeingTime = dtmTradeTime, Value = doubCSkew });
                         }
                     }
                     else
@@ -1880,7 +1880,7 @@ namespace VolatilityTrend2Lite.ViewModels
                             objChart.AddHistoryData(strSymbol, IntervalType.Minute, arrVData, iItemCount == 0);
                             break;
                         case CPSkewChart objChart:
-                            objChart.AddHistoryData(strSymbol, IntervalType.Minute, arrCPSkewData, arrPSkewData, iItemCount == 0);
+                            objChart.AddHistoryData(strSymbol, IntervalType.Minute, arrCSkewData, arrPSkewData, iItemCount == 0);
                             break;
                     }
                 }
