@@ -813,7 +813,7 @@ namespace VolatilityTrend2Lite.ViewModels
                         }
                         //啟動時如果無讀取到自定義交易時間加上直接點選看盤會對沒完成init的數值作計算，導致歸零，故在此暫存true至資料判斷完成才放開UI
                         IsLockScreen = true;
-                        TechnicalChart.SettingChanged += new Action(OnChartSettingChanged);
+                        TechnicalChart.SettingChanged += OnChartSettingChanged;
                     }
                     catch (Exception e)
                     {
@@ -1430,7 +1430,7 @@ namespace VolatilityTrend2Lite.ViewModels
                             WriteLog($"Symbol:{strSymbol}, Date:{objSecData.Date}, Time:{objSecData.FilledTime}, TradingPrice:{objSecData.TradingPrice}");
 
                         if (objSecData.TradingPrice != long.MinValue)
-                            doubValue = (double)((decimal)objSecData.TradingPrice / GlobalDefine.TCORE_PRICE);
+                            doubValue = (double)(objSecData.TradingPrice / GlobalDefine.TCORE_PRICE);
 
                         if (GlobalFunction.CanDraw(m_arrTradingTimeInfo, dtmTradeTime))
                             arrSeriesData.Add(new LineData() { TradeingTime = dtmTradeTime, Value = doubValue });
@@ -1510,7 +1510,7 @@ namespace VolatilityTrend2Lite.ViewModels
                             WriteLog($"Symbol:{strSymbol}, Date:{objMinKData.Date}, Time:{objMinKData.Time}, Close:{objMinKData.Close}");
 
                         if (objMinKData.Close != long.MinValue)
-                            doubValue = (double)((decimal)objMinKData.Close / GlobalDefine.TCORE_PRICE);
+                            doubValue = (double)(objMinKData.Close / GlobalDefine.TCORE_PRICE);
                         if (GlobalFunction.CanDraw(m_arrTradingTimeInfo, dtmTradeTime))
                             arrSeriesData.Add(new LineData() { TradeingTime = dtmTradeTime, Value = doubValue });
                     }
@@ -1621,7 +1621,7 @@ namespace VolatilityTrend2Lite.ViewModels
                     if (VolatilityTrend2LiteModule.m_bIsDebugMode)
                         WriteLog($"Symbol:{strTCoreSymbol}, Date:{objData.TradeDate}, Time:{objData.FilledTime}, TradingPrice:{objData.TradingPrice}");
                     if (objData.TradingPrice != long.MinValue)
-                        doubValue = (double)((decimal)objData.TradingPrice / GlobalDefine.TCORE_PRICE);
+                        doubValue = (double)(objData.TradingPrice / GlobalDefine.TCORE_PRICE);
 
                     if (GlobalFunction.CanDraw(m_arrTradingTimeInfo, dtmTimeStamp))
                     {
@@ -1682,7 +1682,7 @@ namespace VolatilityTrend2Lite.ViewModels
                     if (VolatilityTrend2LiteModule.m_bIsDebugMode)
                         WriteLog($"Symbol:{strTCoreSymbol}, Date:{objData.TradeDate}, Time:{objData.FilledTime}, TradingPrice:{objData.TradingPrice}");
                     if (objData.TradingPrice != long.MinValue)
-                        doubValue = (double)((decimal)objData.TradingPrice / GlobalDefine.TCORE_PRICE);
+                        doubValue = (double)(objData.TradingPrice / GlobalDefine.TCORE_PRICE);
 
                     if (GlobalFunction.CanDraw(m_arrTradingTimeInfo, dtmTimeStamp))
                     {
