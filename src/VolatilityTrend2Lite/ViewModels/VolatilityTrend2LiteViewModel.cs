@@ -1608,7 +1608,6 @@ namespace VolatilityTrend2Lite.ViewModels
                     string strTCoreSymbol;
                     double doubValue = Double.NaN;
                     strTCoreSymbol = objData.Symbol;
-                    TCoreSymbolInfo tCoreSymbolInfo = GlobalFunction.ParseTCoreSymbol(strTCoreSymbol);
                     if (!TechnicalChart.CheckAcceptSymbol(strTCoreSymbol))
                     {
                         continue;
