@@ -690,14 +690,14 @@ namespace VolatilityTrend2Lite.ViewModels
                         XyDataSeries<DateTime, double> mapSeries = objPair.Value;
                         using (mapSeries.SuspendUpdates())
                         {
-                            IDataSeries<DateTime, double> mapPaddleClone = mapSeries.Clone();
+                            IDataSeries<DateTime, double> mapSeriesClone = mapSeries.Clone();
                             SortedDictionary<DateTime, double> sotData = new SortedDictionary<DateTime, double>();
                             foreach (var item in arrTime)
                                 sotData[item] = double.NaN;
                             mapSeries.Clear();
                             mapSeries.InsertRange(0, sotData.Keys, sotData.Values);
-                            for (int i = 0; i < mapPaddleClone.XValues.Count; i++)
-                                mapSeries.Update(mapPaddleClone.XValues[i], mapPaddleClone.YValues[i]);
+                            for (int i = 0; i < mapSeriesClone.XValues.Count; i++)
+                                mapSeries.Update(mapSeriesClone.XValues[i], mapSeriesClone.YValues[i]);
                         }
                     }
                 }
